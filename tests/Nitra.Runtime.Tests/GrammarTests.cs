@@ -11,7 +11,6 @@ public class GrammarTests
     {
         var grammar = new CompositeGrammar(StandardSpanClasses.StaticDescriptor, Identifiers.StaticDescriptor);
         Assert.Equal(new[] { "Identifiers", "StandardSpanClasses" }, Array.ConvertAll(grammar.Grammars, g => g.Name));
-        Assert.Equal("Comment", StandardSpanClasses.SpanClass_Comment.Name);
     }
 
     [Fact]

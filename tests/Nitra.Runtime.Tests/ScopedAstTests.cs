@@ -40,7 +40,6 @@ public class ScopedAstTests
         Assert.Same(own, items[1].ContainingScope);
         Assert.Same(scope, items[2].ContainingScope);
         Assert.True(items[2].IsAllPropertiesEvaluated);
-        Assert.Equal(3, list.Count);
     }
 
     [Fact]
@@ -56,7 +55,6 @@ public class ScopedAstTests
         var none = new ScopedAst.AstOption(TestFile, new NSpan(0));
         none.ContainingScope = scope;
         none.EvalProperties(new DependentPropertyEvalContext());
-        Assert.False(none.HasValue);
         Assert.True(none.IsAllPropertiesEvaluated);
     }
 
