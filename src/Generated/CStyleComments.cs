@@ -14,7 +14,7 @@ public static class CStyleComments
   static CStyleComments()
   {
     _staticDescriptor = new __GrammarDescriptorImpl();
-    SingleLineComment = new __RuleDescriptorImpl("SingleLineComment", grammar => new GrammarImpl.t(grammar), CStyleCommentsParseTree.SingleLineComment.CreateParseTree);
+    SingleLineComment = new __RuleDescriptorImpl("SingleLineComment", grammar => new GrammarImpl.SingleLineCommentParser(grammar), CStyleCommentsParseTree.SingleLineComment.CreateParseTree);
     MultiLineComment = new __RuleDescriptorImpl("MultiLineComment", grammar => new GrammarImpl.CommentParser(grammar, 5, "/*", "*/"), CStyleCommentsParseTree.MultiLineComment.CreateParseTree);
   }
 
@@ -219,11 +219,11 @@ public static class CStyleComments
     }
 
     // The parser of SingleLineComment, whose optional End holds a line break.
-    public sealed class t : CommentParser
+    public sealed class SingleLineCommentParser : CommentParser
     {
       private readonly int _ruleId2;
 
-      public t(CompositeGrammar grammar) : base(grammar, 6, "//", null)
+      public SingleLineCommentParser(CompositeGrammar grammar) : base(grammar, 6, "//", null)
       {
         _ruleId2 = grammar.NewRuleId(this);
       }

@@ -277,9 +277,9 @@ public static class CStyleCommentsParseTree
       {
         if (id == 0)
         {
-          var t = (CStyleComments.GrammarImpl.t)parseResult.GetRuleParser(this.rawTreePtr);
+          var parser = (CStyleComments.GrammarImpl.SingleLineCommentParser)parseResult.GetRuleParser(this.rawTreePtr);
           int startPos = pos;
-          int rawTreePtr = parseResult.GetRawTree(pos, t.RuleId2);
+          int rawTreePtr = parseResult.GetRawTree(pos, parser.RuleId2);
           pos += parseResult.GetSize(rawTreePtr + 3);
           return new NSpan(startPos, pos);
         }
