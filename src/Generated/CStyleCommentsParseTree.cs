@@ -111,8 +111,7 @@ public static class CStyleCommentsParseTree
     {
       visitor.Enter(this);
       var newEnd = (OptionParseTree<NSpan>)visitor.Visit(End);
-      bool isUnchanged = true;
-      isUnchanged &= object.ReferenceEquals(newEnd, End);
+      bool isUnchanged = object.ReferenceEquals(newEnd, End);
       CStyleCommentsParseTree.SingleLineComment result = isUnchanged ? this : new __Chemical__Node(GetSourceSnapshotProvider(), Span, Start, Body, newEnd);
       visitor.Leave(this, result);
       return result;
@@ -242,7 +241,7 @@ public static class CStyleCommentsParseTree
             }
             else if (rawTreePtr == 0)
             {
-              end = new OptionParseTree<NSpan>.None(new Location((ISourceSnapshotProvider)parseResult, startPos));
+              end = new OptionParseTree<NSpan>.None(new Location(parseResult, startPos));
             }
             else
             {
@@ -255,7 +254,7 @@ public static class CStyleCommentsParseTree
               if (ParseTreeFactory.FindRecoveredSubrule(subrules, state, out subruleStart, out subruleEnd))
                 end = ParseTreeFactory.CreateOption<NSpan, NSpan>(parseResult, this, 0, NSpanCast.Instance, state, subruleStart, subruleEnd);
               else
-                end = new OptionParseTree<NSpan>.None(new Location((ISourceSnapshotProvider)parseResult, subruleStart));
+                end = new OptionParseTree<NSpan>.None(new Location(parseResult, subruleStart));
             }
           }
           return end;
@@ -263,7 +262,7 @@ public static class CStyleCommentsParseTree
       }
 
       protected override ISourceSnapshotProvider GetSourceSnapshotProvider() { return parseResult; }
-      public override Location Location { get { return new Location((ISourceSnapshotProvider)parseResult, startPos, endPos); } }
+      public override Location Location { get { return new Location(parseResult, startPos, endPos); } }
       public override NSpan Span { get { return new NSpan(startPos, endPos); } }
       public override Nitra.ProjectSystem.File File { get { return parseResult.SourceSnapshot.File; } }
       protected override IPrettyPrintSource PrettyPrintSource { get { return parseResult; } }
@@ -428,7 +427,7 @@ public static class CStyleCommentsParseTree
       [Nemerle.Diagnostics.CompileStatistic("PrettyPrint")]
       public override void PrettyPrint(PrettyPrintWriter writer, int _callerBindingPower, SpanClass spanClass)
       {
-        if (IsAmbiguous) writer.AmbiguousNode((IAmbiguousParseTree)this, spanClass);
+        if (IsAmbiguous) writer.AmbiguousNode(this, spanClass);
         else writer.MissingNode(CStyleComments.SingleLineComment);
       }
 
@@ -640,7 +639,7 @@ public static class CStyleCommentsParseTree
       }
 
       protected override ISourceSnapshotProvider GetSourceSnapshotProvider() { return parseResult; }
-      public override Location Location { get { return new Location((ISourceSnapshotProvider)parseResult, startPos, endPos); } }
+      public override Location Location { get { return new Location(parseResult, startPos, endPos); } }
       public override NSpan Span { get { return new NSpan(startPos, endPos); } }
       public override Nitra.ProjectSystem.File File { get { return parseResult.SourceSnapshot.File; } }
       protected override IPrettyPrintSource PrettyPrintSource { get { return parseResult; } }
@@ -782,7 +781,7 @@ public static class CStyleCommentsParseTree
       [Nemerle.Diagnostics.CompileStatistic("PrettyPrint")]
       public override void PrettyPrint(PrettyPrintWriter writer, int _callerBindingPower, SpanClass spanClass)
       {
-        if (IsAmbiguous) writer.AmbiguousNode((IAmbiguousParseTree)this, spanClass);
+        if (IsAmbiguous) writer.AmbiguousNode(this, spanClass);
         else writer.MissingNode(CStyleComments.MultiLineComment);
       }
 

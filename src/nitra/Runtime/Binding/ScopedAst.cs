@@ -123,9 +123,9 @@ namespace Nitra.Runtime.Binding
             [Nemerle.Internal.IgnoreField]
             private TableScope _containingScope;
 
-            public AstList(Located loc) : base(loc, (ScopedAst[])null) { }
+            public AstList(Located loc) : base(loc, null) { }
             public AstList(Located loc, params ScopedAst[] items) : base(loc, items) { }
-            public AstList(Nitra.ProjectSystem.File file, NSpan span) : base(file, span, (ScopedAst[])null) { }
+            public AstList(Nitra.ProjectSystem.File file, NSpan span) : base(file, span, null) { }
             public AstList(Nitra.ProjectSystem.File file, NSpan span, params ScopedAst[] items) : base(file, span, items) { }
 
             [Nitra.Internal.Property("Nitra.Runtime.Binding.ScopedAst.ContainingScope", 0, true, false)]
@@ -181,7 +181,7 @@ namespace Nitra.Runtime.Binding
 
             public new ScopedAst.IAstList[] Ambiguities
             {
-                get { return (ScopedAst.IAstList[])(object)base.Ambiguities; }
+                get { return (ScopedAst.IAstList[])base.Ambiguities; }
             }
 
             [Nitra.Internal.Property("Nitra.Runtime.Binding.ScopedAst.ContainingScope", 0, true, false)]
@@ -271,7 +271,7 @@ namespace Nitra.Runtime.Binding
 
             public new ScopedAst.IAstOption[] Ambiguities
             {
-                get { return (ScopedAst.IAstOption[])(object)base.Ambiguities; }
+                get { return (ScopedAst.IAstOption[])base.Ambiguities; }
             }
 
             [Nitra.Internal.Property("Nitra.Runtime.Binding.ScopedAst.ContainingScope", 0, true, false)]
